@@ -112,9 +112,10 @@ namespace InstantElevatorMusic
                     break;
                 case EMState.Playing:
                     PlayEvNowItem.Visible = true;
-                    // Forced playback can be stopped from the menu. Automatic playback cannot be
-                    // stopped here, but the program causing it can be ignored instead.
-                    if (ElevatorMusic.Instance.Trigger == ElevatorMusic.PlayTrigger.Force)
+                    // Playback the user started (no trigger) can be stopped from the menu. Automatic
+                    // playback cannot be stopped here, but the program causing it can be ignored
+                    // instead.
+                    if (ElevatorMusic.Instance.Trigger == EMTriggers.None)
                     {
                         PlayEvNowItem.Enabled = true;
                         PlayEvNowItem.Text = Properties.Resources.STOP_ELEVATOR_MUSIC_MENU;
@@ -327,7 +328,7 @@ namespace InstantElevatorMusic
             if (ElevatorMusic.Instance.IgnoreThisApp())
             {
                 notifyIcon.BalloonTipClicked -= notifyIcon_BalloonTipClicked;
-                notifyIcon.ShowBalloonTip(20, String.Format(Properties.Resources.NOWIGNORING_BALLOON_TITLE, ElevatorMusic.Instance.CurrentWindowTitle), Properties.Resources.NOWIGNORING_BALLOON_TEXT, ToolTipIcon.Info);
+                notifyIcon.ShowBalloonTip(20, String.Format(Properties.Resources.NOWIGNORING_BALLOON_TITLE, ElevatorMusic.Instance.CurrentWindowTitle), String.Format(Properties.Resources.NOWIGNORING_BALLOON_TEXT, ElevatorMusic.Instance.CurrentWindowTitle), ToolTipIcon.Info);
             }
         }
 

@@ -116,11 +116,12 @@ namespace InstantElevatorMusic.Audio
         }
 
         /// <summary>
-        /// Reloads the playlist from settings. While playing or paused, the current track keeps
-        /// playing if it is still in the list.
+        /// Reloads the playlist and the fade-out time from settings. While playing or paused, the
+        /// current track keeps playing if it is still in the list.
         /// </summary>
         public void Reset()
         {
+            _Fadeout = Settings.Default.Fadeout;
             string oldItem = null;
             if (PlaylistItems != null && PlaylistItems.Count > 0)
             {

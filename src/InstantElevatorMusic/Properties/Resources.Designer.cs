@@ -91,9 +91,10 @@ namespace InstantElevatorMusic.Properties {
         /// <summary>
         ///   Looks up a localized string similar to Usage:
         ///
-        ///iem -toggle
-        ///iem -on
-        ///iem -off.
+        ///iem -play NAME
+        ///iem -stop NAME
+        ///iem -p | --portable
+        ///iem -?.
         /// </summary>
         internal static string CMDLINE_USAGE {
             get {
@@ -140,7 +141,7 @@ namespace InstantElevatorMusic.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Ignore Windows Media Player.
+        ///   Looks up a localized string similar to Ignore {0}.
         /// </summary>
         internal static string IGNORE_APP_MENU {
             get {
@@ -158,7 +159,7 @@ namespace InstantElevatorMusic.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to You won&apos;t receive elevator music while &apos;%s&apos; is running. Can&apos;t wait to listen to some elevator music? Right click the Instant Elevator Music icon in your tray and choose &apos;Un-ignore &apos;%s&apos;&apos;.
+        ///   Looks up a localized string similar to You won&apos;t receive elevator music while &apos;{0}&apos; is running. Can&apos;t wait to listen to some elevator music? Right click the Instant Elevator Music icon in your tray and choose &apos;Un-ignore &apos;{0}&apos;&apos;.
         ///
         ///To exit Instant Elevator Music completely, right click the tray icon and choose &apos;Exit&apos;.
         ///
@@ -171,7 +172,7 @@ namespace InstantElevatorMusic.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Now ignoring &apos;%s&apos;.
+        ///   Looks up a localized string similar to Now ignoring &apos;{0}&apos;.
         /// </summary>
         internal static string NOWIGNORING_BALLOON_TITLE {
             get {

@@ -1,0 +1,9 @@
+namespace InstantElevatorMusic.Audio
+{
+    public enum PlayerState
+    {
+        Stopped,
+        Playing,
+        Paused
+    }
+}

@@ -1,0 +1,9 @@
+namespace InstantElevatorMusic
+{
+    public enum EMState
+    {
+        Monitoring,
+        Playing,
+        Silenced
+    }
+}

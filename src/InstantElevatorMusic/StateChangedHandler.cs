@@ -1,0 +1,6 @@
+using System;
+
+namespace InstantElevatorMusic
+{
+    public delegate void StateChangedHandler(object sender, EventArgs args);
+}
