@@ -58,6 +58,9 @@ namespace InstantElevatorMusic
             XmlDocument doc = LoadFile();
             foreach (SettingsPropertyValue value in collection)
             {
+                // Only changed settings are written; the others keep what the file holds.
+                if (!value.IsDirty)
+                    continue;
                 XmlNode node = FindSetting(doc, value.Name);
                 if (node != null)
                     doc.DocumentElement.RemoveChild(node);

@@ -26,6 +26,31 @@ namespace InstantElevatorMusic
             }
         }
 
+        /// <summary>
+        /// MainLoop and the UI thread read, change and save settings at once. Mono's
+        /// ApplicationSettingsBase does not lock as Synchronized promises, so the lock is taken
+        /// here.
+        /// </summary>
+        public override object this[string propertyName]
+        {
+            get
+            {
+                lock (this)
+                    return base[propertyName];
+            }
+            set
+            {
+                lock (this)
+                    base[propertyName] = value;
+            }
+        }
+
+        public override void Save()
+        {
+            lock (this)
+                base.Save();
+        }
+
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("")]

@@ -7,7 +7,7 @@ namespace InstantElevatorMusic.Tests
     {
         public UtilTests()
         {
-            Settings.Default.Reset();
+            TrayProgram.ResetSettings();
         }
 
         [Fact]
