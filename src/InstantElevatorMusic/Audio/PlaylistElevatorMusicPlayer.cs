@@ -142,9 +142,10 @@ namespace InstantElevatorMusic.Audio
                 }
             }
 
-            // A new stream is loaded only when the track changed, or when the looping single-song
-            // stream is loaded and needs replacing.
-            if (oldItem != PlaylistItems[_CurrentItem] || _IsLoopLoaded)
+            // A new stream is loaded when the track changed, when the looping single-song stream
+            // is loaded and needs replacing, or when a one-item playlist needs that looping
+            // stream (NextTrack can't move on from its only song).
+            if (oldItem != PlaylistItems[_CurrentItem] || _IsLoopLoaded || PlaylistItems.Count == 1)
             {
                 if (PlaylistItems.Count == 1)
                 {
