@@ -22,7 +22,7 @@ namespace InstantElevatorMusic.Tests
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "iem-tests-" + Process.GetCurrentProcess().Id);
         public static readonly string DesktopFile = Path.Combine(Folder, "desktop");
         public static readonly string BassLog = Path.Combine(Folder, "bass.log");
-        // Addresses the program opens with Process.Start, recorded by a stand-in xdg-open.
+        // Addresses the program opens with Process.Start.
         public static readonly string OpenedFile = Path.Combine(Folder, "opened");
         public static readonly int Pid = Process.GetCurrentProcess().Id;
         public static readonly string ProcessName = Process.GetCurrentProcess().ProcessName;
@@ -38,8 +38,15 @@ namespace InstantElevatorMusic.Tests
                 return;
             Directory.CreateDirectory(Folder);
             File.WriteAllText(DesktopFile, "");
-            File.WriteAllText(Path.Combine(Folder, "xdg-open"), "#!/bin/sh\necho \"$1\" >> " + OpenedFile + "\n");
-            Process.Start("chmod", "+x " + Path.Combine(Folder, "xdg-open")).WaitForExit();
+            // Mono runs an address given to Process.Start as a program found on PATH, so a
+            // recorder at each address's path stands in for the browser.
+            foreach (string address in new[] { "http://downloads.example/iem.exe", "http://www.hydrogenaudio.org/forums/index.php?showtopic=42941" })
+            {
+                string opener = Path.Combine(Folder, address);
+                Directory.CreateDirectory(Path.GetDirectoryName(opener));
+                File.WriteAllText(opener, "#!/bin/sh\necho '" + address + "' >> " + OpenedFile + "\n");
+                Process.Start("chmod", "+x " + opener).WaitForExit();
+            }
             Environment.SetEnvironmentVariable("PATH", Folder + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("IEM_DESKTOP", DesktopFile);
             Environment.SetEnvironmentVariable("IEM_BASS_LOG", BassLog);
@@ -267,6 +274,14 @@ namespace InstantElevatorMusic.Tests
         public static void Idle()
         {
             Start();
+            // Dialogs a failed test left open.
+            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            {
+                if (form.Modal)
+                    form.Invoke((MethodInvoker)(() => form.DialogResult = DialogResult.Cancel));
+                else if (form is UI.ConfigForm || form is UI.AboutDialog)
+                    form.Invoke((MethodInvoker)form.Close);
+            }
             SetDesktop();
             Apply(settings =>
             {
