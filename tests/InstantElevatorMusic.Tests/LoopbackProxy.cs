@@ -18,13 +18,14 @@ namespace InstantElevatorMusic.Tests
         private readonly string _Body;
         private readonly IWebProxy _OldProxy = WebRequest.DefaultWebProxy;
         public readonly List<string> Requests = new List<string>();
+        public readonly string Address;
 
         public LoopbackProxy(string body)
         {
             _Body = body;
             _Listener.Start();
-            int port = ((IPEndPoint)_Listener.LocalEndpoint).Port;
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port + "/");
+            Address = "http://127.0.0.1:" + ((IPEndPoint)_Listener.LocalEndpoint).Port + "/";
+            WebRequest.DefaultWebProxy = new WebProxy(Address);
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
