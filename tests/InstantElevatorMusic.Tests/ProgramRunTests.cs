@@ -40,12 +40,21 @@ namespace InstantElevatorMusic.Tests
             return output.Split('\n')[0];
         }
 
-        /// <summary>Answers a message box by its title with the Enter key, as a user would.</summary>
-        private static void PressEnterIn(string title)
+        /// <summary>Answers the process's message box of that title with the Enter key, as a user would.</summary>
+        private static void PressEnterIn(Process run, string title)
         {
-            string window = Xdotool("search --sync --onlyvisible --name \"" + title + "\"");
-            Xdotool("windowfocus --sync " + window);
-            Xdotool("key Return");
+            string search = "search --onlyvisible --pid " + run.Id + " --name \"" + title + "\"";
+            WaitFor(() => Xdotool(search) != "", 30000);
+            WaitFor(() =>
+            {
+                string window = Xdotool(search);
+                if (window == "")
+                    return true;
+                Xdotool("windowfocus --sync " + window);
+                Xdotool("key Return");
+                Thread.Sleep(500);
+                return false;
+            }, 30000);
         }
 
         [Fact]
@@ -107,8 +116,8 @@ namespace InstantElevatorMusic.Tests
             using (LoopbackProxy server = new LoopbackProxy("OK"))
             {
                 Process run = Run(Path.Combine(folder, "InstantElevatorMusic.exe"), "-p", server.Address, "1");
-                PressEnterIn("can't continue");
-                PressEnterIn("^Instant Elevator Music$");
+                PressEnterIn(run, "can't continue");
+                PressEnterIn(run, "^Instant Elevator Music$");
                 Assert.True(run.WaitForExit(30000));
                 Assert.Equal(1, run.ExitCode);
                 string report = server.Requests.Single(r => r.StartsWith("POST http://updates.example/bugreport"));
