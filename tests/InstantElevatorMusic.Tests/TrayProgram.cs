@@ -256,9 +256,8 @@ namespace InstantElevatorMusic.Tests
         {
             int before = Log().Length;
             action();
-            string[] added = null;
             if (until != null)
-                WaitFor(() => until(added = Log().Skip(before).ToArray()));
+                WaitFor(() => until(Log().Skip(before).ToArray()));
             return Log().Skip(before).ToArray();
         }
 
