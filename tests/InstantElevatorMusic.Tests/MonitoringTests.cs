@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using InstantElevatorMusic.External;
+using InstantElevatorMusic.External.Pipe;
 using Xunit;
 using static InstantElevatorMusic.Tests.TrayProgram;
 
@@ -188,6 +189,21 @@ namespace InstantElevatorMusic.Tests
 
             string paused = Window(NextHandle(), 0, "Winamp v1.x", "1. Song - Winamp [Paused]", visible: 0);
             SetDesktop(CopyDialog(NextHandle(), 40).Concat(new[] { paused }).ToArray());
+            WaitForState(EMState.Playing);
+        }
+
+        [Fact]
+        public void WhileAPlayerReportsMediaThroughThePipeATriggerStartsNoMusic()
+        {
+            Apply(settings => settings.SilentWhenMusicPlaying = true);
+            WriteToPipe("media_playing true");
+            WaitFor(() => IEMPipe.Instance.MediaPlayerPlaying);
+            string[] played = LogDuring(() => { SetDesktop(CopyDialog(NextHandle(), 40)); StaysIn(EMState.Monitoring); });
+            Assert.DoesNotContain(played, l => l.Contains(" play "));
+
+            WriteToPipe("media_playing false");
+            WaitFor(() => !IEMPipe.Instance.MediaPlayerPlaying);
+            SetDesktop(CopyDialog(NextHandle(), 40));
             WaitForState(EMState.Playing);
         }
 

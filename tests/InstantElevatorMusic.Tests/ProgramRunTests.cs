@@ -17,16 +17,23 @@ namespace InstantElevatorMusic.Tests
         // The test output, where the build copied the program with all it needs.
         private static readonly string Built = AppDomain.CurrentDomain.BaseDirectory;
 
-        /// <summary>Runs the program under Mono with a home of its own and no way out to the network.</summary>
-        private static Process Run(string exe, string args, string proxy = "http://127.0.0.1:1/", string noSoundDevice = null)
+        private static readonly string RunLog = Path.Combine(TrayProgram.Folder, "run-bass.log");
+
+        /// <summary>
+        /// Runs the program under Mono with a home of its own and no way out to the network. Its
+        /// pipe is in its home unless a folder is given.
+        /// </summary>
+        private static Process Run(string exe, string args, string proxy = "http://127.0.0.1:1/", string noSoundDevice = null, string pipeFolder = null)
         {
             string home = Path.Combine(TrayProgram.Folder, "home-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(home);
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + exe + "\" " + args) { UseShellExecute = false };
             start.EnvironmentVariables["HOME"] = home;
             start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, ".config");
             start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(home, ".local/share");
             start.EnvironmentVariables["http_proxy"] = proxy;
-            start.EnvironmentVariables["IEM_BASS_LOG"] = Path.Combine(TrayProgram.Folder, "run-bass.log");
+            start.EnvironmentVariables["IEM_BASS_LOG"] = RunLog;
+            start.EnvironmentVariables["IEM_PIPE_DIR"] = pipeFolder ?? home;
             if (noSoundDevice != null)
                 start.EnvironmentVariables["IEM_NO_SOUND_DEVICE"] = noSoundDevice;
             return Process.Start(start);
@@ -69,15 +76,36 @@ namespace InstantElevatorMusic.Tests
             Assert.True(main.Join(5000));
         }
 
-        [Fact]
-        public void PlayAndStopEndQuietlyWhenNoPipeCanBeReached()
+        /// <summary>Runs the program's command line against the program whose pipe is in that folder.</summary>
+        private static void Command(string args, string pipeFolder)
         {
-            foreach (string command in new[] { "-play build", "-stop build" })
+            Process run = Run(Path.Combine(Built, "InstantElevatorMusic.exe"), args, pipeFolder: pipeFolder);
+            Assert.True(run.WaitForExit(30000));
+            Assert.Equal(0, run.ExitCode);
+        }
+
+        [Fact]
+        public void PlayAndStopReachTheRunningProgramThroughItsPipeAndEndQuietlyWithoutOne()
+        {
+            string pipes = Path.Combine(TrayProgram.Folder, "pipes-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(pipes);
+            Process program = Run(Path.Combine(Built, "InstantElevatorMusic.exe"), "", pipeFolder: pipes);
+            try
             {
-                Process run = Run(Path.Combine(Built, "InstantElevatorMusic.exe"), command);
-                Assert.True(run.WaitForExit(30000));
-                Assert.Equal(0, run.ExitCode);
+                WaitFor(() => File.Exists(Path.Combine(pipes, "instantelevatormusic")), 30000);
+                // The listener made the pipe; let it reach the wait for a client.
+                Thread.Sleep(1000);
+                LogDuring(() => Command("-play build", pipes), lines => lines.Any(l => l.Contains(" play ") && l.Contains("music.mp3")), RunLog);
+                string[] stopped = LogDuring(() => Command("-stop build", pipes), lines => lines.Any(l => l.Contains(" stop ")), RunLog);
+                Assert.Contains(stopped, l => l.Contains(" slide ") && l.Contains("to=-1.00"));
             }
+            finally
+            {
+                program.Kill();
+            }
+            Assert.True(program.WaitForExit(30000));
+            // The pipe is still there, but no program listens to it.
+            Command("-play build", pipes);
         }
 
         /// <summary>A copy of the program in a folder of its own, as on a removable drive.</summary>

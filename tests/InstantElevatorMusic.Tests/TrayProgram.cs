@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using InstantElevatorMusic.External.Pipe;
 using Xunit;
 
 namespace InstantElevatorMusic.Tests
@@ -22,6 +23,8 @@ namespace InstantElevatorMusic.Tests
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "iem-tests-" + Process.GetCurrentProcess().Id);
         public static readonly string DesktopFile = Path.Combine(Folder, "desktop");
         public static readonly string BassLog = Path.Combine(Folder, "bass.log");
+        // The folder of the FIFO that stands for the program's named pipe.
+        public static readonly string PipeFolder = Path.Combine(Folder, "pipe");
         // Addresses the program opens with Process.Start.
         public static readonly string OpenedFile = Path.Combine(Folder, "opened");
         public static readonly int Pid = Process.GetCurrentProcess().Id;
@@ -36,7 +39,7 @@ namespace InstantElevatorMusic.Tests
         {
             if (MainThread != null)
                 return;
-            Directory.CreateDirectory(Folder);
+            Directory.CreateDirectory(PipeFolder);
             File.WriteAllText(DesktopFile, "");
             // Mono runs an address given to Process.Start as a program found on PATH, so a
             // recorder at each address's path stands in for the browser.
@@ -50,6 +53,7 @@ namespace InstantElevatorMusic.Tests
             Environment.SetEnvironmentVariable("PATH", Folder + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("IEM_DESKTOP", DesktopFile);
             Environment.SetEnvironmentVariable("IEM_BASS_LOG", BassLog);
+            Environment.SetEnvironmentVariable("IEM_PIPE_DIR", PipeFolder);
             // A fresh install, with a short pass and fade-out so the tests run quickly.
             ResetSettings();
             Settings.Default.UpdateInterval = 20;
@@ -77,6 +81,7 @@ namespace InstantElevatorMusic.Tests
             WaitFor(() => ElevatorMusic.Instance.ElevatorMusicPlayer != null);
             // A test run that fails before the Exit test still ends.
             Field<Thread>(ElevatorMusic.Instance, "_Thread").IsBackground = true;
+            Field<Thread>(IEMPipe.Instance, "_Thread").IsBackground = true;
         }
 
         /// <summary>
@@ -246,19 +251,26 @@ namespace InstantElevatorMusic.Tests
             File.WriteAllLines(DesktopFile, windows);
         }
 
-        public static string[] Log()
+        public static string[] Log(string file = null)
         {
-            return File.Exists(BassLog) ? File.ReadAllLines(BassLog) : new string[0];
+            file = file ?? BassLog;
+            return File.Exists(file) ? File.ReadAllLines(file) : new string[0];
         }
 
         /// <summary>The log lines written while the action ran, and until the condition on them holds.</summary>
-        public static string[] LogDuring(Action action, Func<string[], bool> until = null)
+        public static string[] LogDuring(Action action, Func<string[], bool> until = null, string file = null)
         {
-            int before = Log().Length;
+            int before = Log(file).Length;
             action();
             if (until != null)
-                WaitFor(() => until(Log().Skip(before).ToArray()));
-            return Log().Skip(before).ToArray();
+                WaitFor(() => until(Log(file).Skip(before).ToArray()));
+            return Log(file).Skip(before).ToArray();
+        }
+
+        /// <summary>Writes a command into the program's pipe, as another program would.</summary>
+        public static void WriteToPipe(string command)
+        {
+            Process.Start("sh", "-c \"printf '" + command + "' > " + Path.Combine(PipeFolder, "instantelevatormusic") + "\"").WaitForExit();
         }
 
         public static string[] Items(StringCollection items)
