@@ -76,11 +76,13 @@ namespace InstantElevatorMusic {
 		// </Properties>
 		
 		public Boolean CheckForUpdates() {
-			WebClient client = new WebClient();
 			Version currentVersion = Assembly.GetExecutingAssembly().GetName().Version;
-			client.Headers.Add("User-agent", String.Format("InstantElevatorMusic/{0}",
-			      currentVersion));
-			String data = client.DownloadString(GetUpdateURI());
+			String data;
+			using (WebClient client = new WebClient()) {
+				client.Headers.Add("User-agent", String.Format("InstantElevatorMusic/{0}",
+				      currentVersion));
+				data = client.DownloadString(GetUpdateURI());
+			}
 			if (data.Length > 0) {
 				data = data.Replace("\r\n", "\n"); 
 				try {
@@ -92,8 +94,11 @@ namespace InstantElevatorMusic {
 						throw new Exception("Updates file is broken");
 					Regex reURL = new Regex("^URL (.*)$", RegexOptions.Multiline);
 					Match mURL = reURL.Match(data);
-					if (mURL.Success)
-						_URL = mURL.Groups[1].Value;
+					// The address is opened on the user's word, so only a web address is taken.
+					Uri url;
+					if (mURL.Success && Uri.TryCreate(mURL.Groups[1].Value, UriKind.Absolute, out url)
+					    && (url.Scheme == Uri.UriSchemeHttp || url.Scheme == Uri.UriSchemeHttps))
+						_URL = url.AbsoluteUri;
 					else
 						throw new Exception("Updates file is broken");
 					Regex reDATE = new Regex("^DATE (\\d{1,2})/(\\d{1,2})/(\\d{4})$", RegexOptions.Multiline);

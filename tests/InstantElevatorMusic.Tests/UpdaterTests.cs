@@ -38,6 +38,12 @@ namespace InstantElevatorMusic.Tests
                 Exception exc = Assert.Throws<Exception>(() => Updater.Instance.CheckForUpdates());
                 Assert.Equal("Updates file is broken.", exc.Message);
             }
+            // An address that is no web address, which Yes would start as a program.
+            using (new LoopbackProxy("VERSION 99.1\nURL downloads.example/iem.exe\nDATE 1/2/2030\nCHANGES none\n"))
+            {
+                Exception exc = Assert.Throws<Exception>(() => Updater.Instance.CheckForUpdates());
+                Assert.Equal("Updates file is broken.", exc.Message);
+            }
             using (new LoopbackProxy(""))
             {
                 Exception exc = Assert.Throws<Exception>(() => Updater.Instance.CheckForUpdates());
