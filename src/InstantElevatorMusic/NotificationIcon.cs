@@ -250,9 +250,10 @@ namespace InstantElevatorMusic
             string cmd = args[0];
 
             // Portable mode still returns true below, so the app starts. A following -play or
-            // -stop is not examined.
-            if (cmd.Equals("-p", StringComparison.CurrentCultureIgnoreCase)
-                || cmd.Equals("--portable", StringComparison.CurrentCultureIgnoreCase))
+            // -stop is not examined. A portable-named copy is portable already.
+            if (!PortableSettingsProvider.IsPortable
+                && (cmd.Equals("-p", StringComparison.CurrentCultureIgnoreCase)
+                || cmd.Equals("--portable", StringComparison.CurrentCultureIgnoreCase)))
             {
                 MakePortable(Settings.Default);
             }
@@ -300,6 +301,8 @@ namespace InstantElevatorMusic
 
         private static void ShowHelpBalloon(NotificationIcon notificationIcon)
         {
+            // Dropped first, so showing help again doesn't open the page once more per click.
+            notificationIcon.notifyIcon.BalloonTipClicked -= notifyIcon_BalloonTipClicked;
             notificationIcon.notifyIcon.BalloonTipClicked += notifyIcon_BalloonTipClicked;
             notificationIcon.notifyIcon.ShowBalloonTip(30, Properties.Resources.NOWRUNNING_BALLOON_TITLE, Properties.Resources.NOWRUNNING_BALLOON_TEXT, ToolTipIcon.Info);
         }

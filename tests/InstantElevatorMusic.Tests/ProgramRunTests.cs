@@ -123,7 +123,7 @@ namespace InstantElevatorMusic.Tests
         [Fact]
         public void APortableProgramKeepsItsSettingsBesideItAndStopsWhenItsFolderGoes()
         {
-            foreach (string[] portable in new[] { new[] { "InstantElevatorMusic.exe", "-p" }, new[] { "InstantElevatorMusicPortable.exe", "" } })
+            foreach (string[] portable in new[] { new[] { "InstantElevatorMusic.exe", "-p" }, new[] { "InstantElevatorMusicPortable.exe", "" }, new[] { "InstantElevatorMusicPortable.exe", "-p" } })
             {
                 string folder = Drive(portable[0]);
                 Process run = Run(Path.Combine(folder, portable[0]), portable[1]);
