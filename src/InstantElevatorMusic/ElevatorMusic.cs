@@ -114,17 +114,16 @@ namespace InstantElevatorMusic
 
             // Fill out ignore lists from Settings.Default.IgnoreList
             _OkayWindows = new Set<IntPtr>();
-            // Case-insensitive keys let process names match however they were capitalised. Add
-            // throws on a duplicate stored entry, so the saved list must hold each key only once.
+            // Case-insensitive keys let process names match however they were capitalised.
             _IgnoreList = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
             // Add all the ignore list ignores to the _IgnoreList dictionary.
             if (Settings.Default.IgnoreList != null)
             {
                 foreach (String ignore in Settings.Default.IgnoreList)
                 {
-                    // Add, not the indexer, so a repeated entry in the saved settings throws here
-                    // while the turnstile is held.
-                    _IgnoreList.Add(ignore, true);
+                    // The indexer, so an entry saved twice (one window picked twice in the
+                    // settings form) counts once.
+                    _IgnoreList[ignore] = true;
                 }
             }
 
@@ -142,6 +141,7 @@ namespace InstantElevatorMusic
                     // there must be a problem because that application was just added to the 
                     // ignore list. Stop playing music!
                     State = EMState.Monitoring;
+                    _EvPlayer.Pause();
                 }
                 else // Otherwise, play it because we meet the trigger criteria.
                 {
@@ -159,6 +159,8 @@ namespace InstantElevatorMusic
             // Playing because of the user -> Monitoring (pause).
             // Playing because of a trigger -> Silenced.
             // Anything else -> Playing.
+            // The turnstile keeps this from changing state in the middle of a MainLoop pass.
+            _Turnstile.Acquire();
             if (State == EMState.Playing)
             {
                 // None marks music the user started. Double-clicking again pauses it but keeps
@@ -184,6 +186,7 @@ namespace InstantElevatorMusic
                 State = EMState.Playing;
                 _EvPlayer.Play();
             }
+            _Turnstile.Release();
         }
 
         private Boolean IsTeraCopying(Native.WindowInfo wi)
@@ -769,9 +772,12 @@ namespace InstantElevatorMusic
         /// </summary>
         public Boolean IgnoreThisApp()
         {
+            // The ignore list and state are changed between MainLoop passes only.
+            _Turnstile.Acquire();
             // If not playing, don't add.
             if (State != EMState.Playing)
             {
+                _Turnstile.Release();
                 return false;
             }
             SoundEffects.Whirrp();
@@ -792,8 +798,9 @@ namespace InstantElevatorMusic
                     className = Native.GetWindowInfo(_ParentWindow).Class;
                 }
                 String reference = String.Format("{0}\n{1}", processName, className);
-                // Add throws if this key is already present.
-                _IgnoreList.Add(reference, true);
+                // Another window of an app already ignored may still be "always okay" and play,
+                // so the key can already be present.
+                _IgnoreList[reference] = true;
                 // Never check this app and class again.
                 _OkayWindows.Remove(_ParentWindow);
 
@@ -813,6 +820,7 @@ namespace InstantElevatorMusic
             }
             Settings.Default.Save();
             State = EMState.Monitoring;
+            _Turnstile.Release();
             return true;
         }
 
@@ -823,6 +831,8 @@ namespace InstantElevatorMusic
             {
                 return;
             }
+            // Signals come on the pipe's thread and wait for the end of a MainLoop pass.
+            _Turnstile.Acquire();
             if (playing)
             {
                 // A start signal is accepted only while monitoring. It never takes over music
@@ -834,6 +844,7 @@ namespace InstantElevatorMusic
                     if (_IgnoreList.ContainsKey(appName + "\n" + PIPE_CLASS_NAME))
                     {
                         // In ignore list, don't trigger.
+                        _Turnstile.Release();
                         return;
                     }
                     _Trigger = EMTriggers.External;
@@ -858,6 +869,7 @@ namespace InstantElevatorMusic
                     Settings.Default.Save();
                 }
             }
+            _Turnstile.Release();
         }
 
         internal void ChangeVolume(int p)

@@ -71,13 +71,19 @@ namespace InstantElevatorMusic.Tests
         [Fact]
         public void AnIgnoredProgramsProgressBarStartsNoMusic()
         {
-            Apply(settings => settings.IgnoreList = new StringCollection { ProcessName + "\n#32770" });
+            // Saved twice, as when the settings form picked one window twice.
+            Apply(settings => settings.IgnoreList = new StringCollection { ProcessName + "\n#32770", ProcessName + "\n#32770" });
             SetDesktop(CopyDialog(NextHandle(), 40));
             StaysIn(EMState.Monitoring);
             // The same program's window of another class is not ignored.
             int handle = NextHandle();
             SetDesktop(Window(handle, 0, "TSetupForm", "Setup"), CopyDialog(handle, 40)[1]);
             WaitForState(EMState.Playing);
+
+            // Ignoring the program whose window plays fades the music out.
+            LogDuring(() => Apply(settings => settings.IgnoreList = new StringCollection { ProcessName + "\nTSetupForm" }),
+                lines => lines.Any(l => l.Contains(" slide ") && l.Contains("to=-1.00")));
+            StaysIn(EMState.Monitoring);
         }
 
         [Theory]
@@ -152,13 +158,17 @@ namespace InstantElevatorMusic.Tests
             ExternalSignal("build", true);
             Assert.Equal(EMState.Silenced, ElevatorMusic.Instance.State);
             ElevatorMusic.Instance.Silence(false);
+
+            // A signal through the pipe waits for the end of the loop's pass.
+            BetweenPasses(() => { WriteToPipe("play build"); StaysIn(EMState.Monitoring); });
+            WaitForState(EMState.Playing);
         }
 
         [Fact]
         public void IgnoringAnExternalTriggerSavesItsNameAndDropsItsSignals()
         {
             ExternalSignal("build", true);
-            BetweenPasses(() => Click(Menu("IgnoreItem")));
+            Click(Menu("IgnoreItem"));
                         Assert.Equal(new[] { "build\nExternal Program" }, Items(Saved().IgnoreList));
             ExternalSignal("build", true);
             Assert.Equal(EMState.Monitoring, ElevatorMusic.Instance.State);

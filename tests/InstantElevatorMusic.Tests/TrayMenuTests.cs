@@ -78,17 +78,30 @@ namespace InstantElevatorMusic.Tests
         [Fact]
         public void IgnoringAProgressBarsProgramSavesItAndItNoLongerStartsMusic()
         {
+            // A window of the program that played before the program was ignored.
+            int earlier = NextHandle();
+            SetDesktop(CopyDialog(earlier, 40, "Installing Foo"));
+            WaitForState(EMState.Playing);
+            SetDesktop();
+            WaitForState(EMState.Monitoring);
             SetDesktop(CopyDialog(NextHandle(), 40, "Installing Foo"));
             WaitFor(() => Menu("IgnoreItem").Visible);
             Assert.Equal("Ignore Installing Foo", Menu("IgnoreItem").Text);
 
-            BetweenPasses(() => Click(Menu("IgnoreItem")));
+            Click(Menu("IgnoreItem"));
             Assert.Equal(EMState.Monitoring, ElevatorMusic.Instance.State);
             WaitForForm(f => f.GetType().Name == "BalloonWindow" && f.Text.StartsWith("You won't receive elevator music while 'Installing Foo' is running."));
                         Assert.Equal(new[] { ProcessName + "\n#32770" }, Items(Saved().IgnoreList));
 
             SetDesktop(CopyDialog(NextHandle(), 40, "Installing Bar"));
             StaysIn(EMState.Monitoring);
+
+            // That window still plays, and the program can be ignored from it again.
+            SetDesktop(CopyDialog(earlier, 40, "Installing Foo"));
+            WaitForState(EMState.Playing);
+            Click(Menu("IgnoreItem"));
+            Assert.Equal(EMState.Monitoring, ElevatorMusic.Instance.State);
+            Assert.Equal(new[] { ProcessName + "\n#32770" }, Items(Saved().IgnoreList));
         }
 
         [Fact]
@@ -96,7 +109,7 @@ namespace InstantElevatorMusic.Tests
         {
             SetDesktop(Window(NextHandle(), 0, "Static", "Eclipse"));
             WaitFor(() => Menu("IgnoreItem").Visible);
-            BetweenPasses(() => Click(Menu("IgnoreItem")));
+            Click(Menu("IgnoreItem"));
                         Assert.Equal(2047 & ~(int)EMTriggers.Eclipse, Saved().EnabledTriggers);
             Assert.Null(Saved().IgnoreList);
             SetDesktop(Window(NextHandle(), 0, "Static", "Eclipse"));

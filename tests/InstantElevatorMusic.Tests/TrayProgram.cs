@@ -118,7 +118,7 @@ namespace InstantElevatorMusic.Tests
 
         public static void ExternalSignal(string name, bool playing)
         {
-            BetweenPasses(() => ElevatorMusic.Instance.ExternalTrigger(name, playing));
+            ElevatorMusic.Instance.ExternalTrigger(name, playing);
         }
 
         /// <summary>
