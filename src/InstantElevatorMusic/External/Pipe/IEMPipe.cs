@@ -39,12 +39,9 @@ namespace InstantElevatorMusic.External.Pipe
             // "^" only at start. only match whole command string
             DIE_CMD = new Regex("^DIE!$");
             VERSION_CMD = new Regex("^version$", RegexOptions.IgnoreCase);
-            // These three patterns have no anchors, so they match anywhere in the string. "display
-            // x" matches play with argument "x", and one string can trigger several of these
-            // branches.
-            PLAY_MUSIC_CMD = new Regex("play (.*)", RegexOptions.IgnoreCase);
-            STOP_MUSIC_CMD = new Regex("stop (.*)", RegexOptions.IgnoreCase);
-            MP_PLAYING = new Regex("media_playing (true|false)", RegexOptions.IgnoreCase);
+            PLAY_MUSIC_CMD = new Regex("^play (.*)$", RegexOptions.IgnoreCase);
+            STOP_MUSIC_CMD = new Regex("^stop (.*)$", RegexOptions.IgnoreCase);
+            MP_PLAYING = new Regex("^media_playing (true|false)$", RegexOptions.IgnoreCase);
         }
 
         private bool _MediaPlayerPlaying;
@@ -127,6 +124,7 @@ namespace InstantElevatorMusic.External.Pipe
                 }
                 else
                 {
+                    hPipe.Close();
                     Thread.Sleep(Settings.Default.UpdateInterval);
                 }
             }
@@ -141,7 +139,9 @@ namespace InstantElevatorMusic.External.Pipe
             if (DIE_CMD.Match(cmd).Success)
             {
                 // This runs on the listener thread itself, so the abort unwinds out of
-                // ProcessCommand and PipeListener, and nothing is written back to the client.
+                // ProcessCommand and PipeListener, and nothing is written back to the client. The
+                // pipe is closed first, as the unwinding skips pipeData.Close.
+                hPipe.Close();
                 _Thread.Abort();
                 return null;
             }
@@ -150,11 +150,13 @@ namespace InstantElevatorMusic.External.Pipe
             {
                 string arg = m.Groups[1].Value;
                 ElevatorMusic.Instance.ExternalTrigger(arg, true);
+                return null;
             }
             if ((m = STOP_MUSIC_CMD.Match(cmd)).Success)
             {
                 string arg = m.Groups[1].Value;
                 ElevatorMusic.Instance.ExternalTrigger(arg, false);
+                return null;
             }
             if ((m = MP_PLAYING.Match(cmd)).Success )
             {
@@ -164,8 +166,9 @@ namespace InstantElevatorMusic.External.Pipe
                 {
                     MediaPlayerPlaying = mediaPlaying;
                 }
+                return null;
             }
-            // Reached after play, stop and media_playing commands as well as unrecognised ones.
+            // Reached only by unrecognised commands.
             return "invalid command";
         }
     }
