@@ -225,6 +225,7 @@ namespace InstantElevatorMusic.Audio
             {
                 Bass.BASS_StreamFree(_Stream);
             }
+            _IsLoopLoaded = false;
 
             // On failure the item is marked bad and another random item is tried. Bad items can be
             // picked again. Only when every item has failed does playback fall back to the default
@@ -252,7 +253,6 @@ namespace InstantElevatorMusic.Audio
                 // Did create so register the function
                 Bass.BASS_ChannelSetSync(_Stream, BASS_SYNC_END, 0, _NextTrackSyncProc, 0);
             }
-            _IsLoopLoaded = false;
         }
 
         void OnChannelEnd(uint handle, uint channel, uint data, uint userData)

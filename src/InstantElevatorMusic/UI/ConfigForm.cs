@@ -235,7 +235,9 @@ namespace InstantElevatorMusic.UI
             // the product name.
             Microsoft.Win32.RegistryKey RunPath = Microsoft.Win32.Registry.
                 CurrentUser.CreateSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run");
-            return (RunPath.GetValue(AppName) != null);
+            bool runs = (RunPath.GetValue(AppName) != null);
+            RunPath.Close();
+            return runs;
         }
         private void SetRunOnStartup(bool RunOnStartup)
         {
@@ -260,6 +262,7 @@ namespace InstantElevatorMusic.UI
                     // Ignore Argument Exception!
                 }
             }
+            RunPath.Close();
         }
         private void tmrStuck_Tick(object sender, EventArgs e)
         {
@@ -297,9 +300,9 @@ namespace InstantElevatorMusic.UI
                 foreach (string filename in openFileDialog.FileNames) {
                     string appPath = Util.GetAppPath();
                     // Files under the application folder are stored relative to it. The comparison
-                    // ignores case, and the +1 skips the separator: "C:\App\music\a.mp3" under
-                    // "C:\App" becomes "music\a.mp3".
-                    if (filename.ToLower().StartsWith(appPath.ToLower())) {
+                    // ignores case and takes the separator too, so "C:\App2" is not under "C:\App";
+                    // the +1 skips it: "C:\App\music\a.mp3" under "C:\App" becomes "music\a.mp3".
+                    if (filename.ToLower().StartsWith((appPath + System.IO.Path.DirectorySeparatorChar).ToLower())) {
                         lstPlaylist.Items.Add(filename.Substring(appPath.Length + 1));
                     } else {
                         lstPlaylist.Items.Add(filename);
@@ -330,6 +333,7 @@ namespace InstantElevatorMusic.UI
                 };
                 lsvIgnoreList.Items.Add(new ListViewItem(item));
             }
+            f.Dispose();
         }
 
         /// <summary>
