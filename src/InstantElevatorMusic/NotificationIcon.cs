@@ -250,10 +250,9 @@ namespace InstantElevatorMusic
             string cmd = args[0];
 
             // Portable mode still returns true below, so the app starts. A following -play or
-            // -stop is not examined. A portable-named copy is portable already.
-            if (!PortableSettingsProvider.IsPortable
-                && (cmd.Equals("-p", StringComparison.CurrentCultureIgnoreCase)
-                || cmd.Equals("--portable", StringComparison.CurrentCultureIgnoreCase)))
+            // -stop is not examined.
+            if (cmd.Equals("-p", StringComparison.CurrentCultureIgnoreCase)
+                || cmd.Equals("--portable", StringComparison.CurrentCultureIgnoreCase))
             {
                 MakePortable(Settings.Default);
             }
@@ -288,6 +287,9 @@ namespace InstantElevatorMusic
         /// </summary>
         private static void MakePortable(System.Configuration.ApplicationSettingsBase settings)
         {
+            // A portable-named copy started with -p comes here twice; the provider is added once.
+            if (PortableSettingsProvider.IsPortable)
+                return;
             System.Configuration.SettingsProvider provider = new PortableSettingsProvider();
             settings.Providers.Add(provider);
 
