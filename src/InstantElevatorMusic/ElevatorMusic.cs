@@ -8,6 +8,7 @@ using System.Collections.Specialized;
 using ConcurrencyUtilities;
 using InstantElevatorMusic.External;
 using InstantElevatorMusic.Audio;
+using InstantElevatorMusic.Music;
 using InstantElevatorMusic.Tools;
 
 namespace InstantElevatorMusic
@@ -280,7 +281,7 @@ namespace InstantElevatorMusic
             else return false;
         }
 
-        Boolean IsFirefoxDownloading(InstantElevatorMusic.External.Native.WindowInfo wi)
+        Boolean IsFirefoxDownloading(Native.WindowInfo wi)
         {
             return ((wi.Class == "MozillaUIWindowClass" || wi.Class == "MozillaWindowClass")
                     && Regex.Match(wi.Title, @"^\d+% of \d+ file[s]? - Downloads$").Success);
@@ -646,14 +647,13 @@ namespace InstantElevatorMusic
         }
 
         /// <summary>
-        /// Returns true when the window's "process\nclass" key is on the ignore list. The parameter
-        /// name hides the field of the same name, so only the passed WindowInfo is used here.
+        /// Returns true when the window's "process\nclass" key is on the ignore list.
         /// </summary>
-        private Boolean CheckIgnoreList(Native.WindowInfo _ParentWindow)
+        private Boolean CheckIgnoreList(Native.WindowInfo windowInfo)
         {
             // If this window is okay because it wasn't on the ignore list at startup, 
             // always return false;
-            if (_OkayWindows.Has(_ParentWindow.Handle))
+            if (_OkayWindows.Has(windowInfo.Handle))
             {
                 return false;
             }
@@ -662,8 +662,8 @@ namespace InstantElevatorMusic
             // "notepad\nNotepad". IgnoreThisApp and ExternalTrigger build keys the same way, and
             // the comparer ignores case.
             String windowString = String.Format("{0}\n{1}", 
-                Native.GetProcessNameFromWindow(_ParentWindow.Handle), 
-                _ParentWindow.Class);
+                Native.GetProcessNameFromWindow(windowInfo.Handle), 
+                windowInfo.Class);
             if (_IgnoreList.ContainsKey(windowString))
             {
                 return true;
@@ -671,7 +671,7 @@ namespace InstantElevatorMusic
             
             // Top-level window not on the ignore list.
             // Add this to the list of always okay windows.
-            _OkayWindows.Put(_ParentWindow.Handle);
+            _OkayWindows.Put(windowInfo.Handle);
             // We returned false.
             return false;
         }
@@ -703,16 +703,16 @@ namespace InstantElevatorMusic
                     if (Native.IsWindowVisible(hWnd) && 
                         Native.IsWindowVisible(Native.GetParent(hWnd)))
                     {
-                        // CheckBoundaries is a bit mask: bit 0x01 rejects a bar at exactly 0, bit
-                        // 0x02 rejects a bar at exactly 1. With 0 no value check is made and any
+                        // CheckBoundaries is a bit mask: CheckMin rejects a bar at exactly 0,
+                        // CheckMax rejects a bar at exactly 1. With 0 no value check is made and any
                         // visible bar counts.
                         if (Settings.Default.CheckBoundaries > 0)
                         {
                             float val = Native.GetProgressBarProgress(hWnd);
                             Boolean result = true;
-                            if ((Settings.Default.CheckBoundaries & 0x01) == 0x01)
+                            if ((Settings.Default.CheckBoundaries & (int)EMCheckBoundaries.CheckMin) != 0)
                                 result = result && (val != 0.0f);
-                            if ((Settings.Default.CheckBoundaries & 0x02) == 0x02)
+                            if ((Settings.Default.CheckBoundaries & (int)EMCheckBoundaries.CheckMax) != 0)
                                 result = result && (val != 1.0f);
                             if (result)
                             {
@@ -807,15 +807,15 @@ namespace InstantElevatorMusic
                 // The whole dictionary is written back as the saved list, so settings always hold
                 // the current set of ignores.
                 StringCollection Ignores = new StringCollection();
-                foreach (String _name in _IgnoreList.Keys)
+                foreach (String name in _IgnoreList.Keys)
                 {
-                    Ignores.Add(_name);
+                    Ignores.Add(name);
                 }
                 Settings.Default.IgnoreList = Ignores;
             }
             else
             {
-                _EnabledTriggers = (EMTriggers)(_EnabledTriggers & ~Trigger);
+                _EnabledTriggers = _EnabledTriggers & ~Trigger;
                 Settings.Default.EnabledTriggers = (Int32) _EnabledTriggers;
             }
             Settings.Default.Save();
@@ -872,10 +872,10 @@ namespace InstantElevatorMusic
             _Turnstile.Release();
         }
 
-        internal void ChangeVolume(int p)
+        internal void ChangeVolume(int volume)
         {
-            _EvPlayer.SetVolume(p);
-            SoundEffects.SetVolume(p);
+            _EvPlayer.SetVolume(volume);
+            SoundEffects.SetVolume(volume);
         }
     }
 }
