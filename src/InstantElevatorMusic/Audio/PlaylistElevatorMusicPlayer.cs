@@ -86,17 +86,17 @@ namespace InstantElevatorMusic.Audio
                     Bass.BASS_PluginInfo plugininfo = (Bass.BASS_PluginInfo)Marshal.PtrToStructure(pinfoPtr, typeof(Bass.BASS_PluginInfo));
                     string fileName = plugin.Substring(appDir.Length + 1);
                     _Plugins.Add(fileName + "|" + Bass.DecodeVersion(plugininfo.version));
-                    foreach (string fli in Bass.GetPluginFormats(plugininfo))
+                    foreach (string format in Bass.GetPluginFormats(plugininfo))
                     {
                         // Plugin formats arrive as description|pattern pairs, matching the layout
                         // of _SupportedFormats.
-                        _SupportedFormats += "|" + fli;
+                        _SupportedFormats += "|" + format;
                     }
                 }
             }
         }
 
-        #region ElevatorMusicPlayerExceptorMethods
+        #region IElevatorMusicPlayer Members
         public void Play()
         {
             _State = PlayerState.Playing;
@@ -202,8 +202,7 @@ namespace InstantElevatorMusic.Audio
                 return path;
             }
 
-            string npath = Path.Combine(Util.GetAppPath(), path);
-            return npath;
+            return Path.Combine(Util.GetAppPath(), path);
         }
 
         /// <summary>
@@ -326,15 +325,15 @@ namespace InstantElevatorMusic.Audio
         /// </summary>
         public string GetSupportedFormats()
         {
-            string[] ss = _SupportedFormats.Split('|');
-            string fli = "";
-            for (int i = 1; i < ss.Length; i += 2)
+            string[] parts = _SupportedFormats.Split('|');
+            string patterns = "";
+            for (int i = 1; i < parts.Length; i += 2)
             {
-                fli += ss[i] + ";";
+                patterns += parts[i] + ";";
             }
             // Drops the trailing semicolon.
-            fli = fli.Substring(0, fli.Length - 1);
-            return String.Format("Music files|{0}|{1}", fli, _SupportedFormats);
+            patterns = patterns.Substring(0, patterns.Length - 1);
+            return String.Format("Music files|{0}|{1}", patterns, _SupportedFormats);
         }
 
         #endregion
