@@ -12,7 +12,7 @@ namespace ConcurrencyUtilities
         /// <summary>
         /// True creates the mutex already held, with a count of 0.
         /// </summary>
-        public Mutex(bool value) : base(value ? 0 : 1) { }
+        public Mutex(bool held) : base(held ? 0 : 1) { }
 
         /// <summary>
         /// Releases the lock on the mutex.

@@ -37,9 +37,9 @@ namespace ConcurrencyUtilities
         {
             lock (this)
             {
-                // Holds the deadline; the remaining wait is recomputed each pass. Timeout.Infinite
-                // waits without limit.
-                DateTime start = DateTime.Now.AddMilliseconds(timeout);
+                // The remaining wait is recomputed each pass. Timeout.Infinite waits without
+                // limit.
+                DateTime deadline = DateTime.Now.AddMilliseconds(timeout);
                 for (; ; )
                 {
                     if (_value > 0)
@@ -49,7 +49,7 @@ namespace ConcurrencyUtilities
                     }
                     if (timeout != Timeout.Infinite)
                     {
-                        timeout = Convert.ToInt32((start - DateTime.Now).TotalMilliseconds);
+                        timeout = Convert.ToInt32((deadline - DateTime.Now).TotalMilliseconds);
                         if (timeout <= 0)
                             return false;
                     }

@@ -39,7 +39,7 @@ namespace InstantElevatorMusic
             // Index 0 is PlayEvNowItem, so the menu array must keep it first.
             notificationMenu.MenuItems[0].DefaultItem = true; // make play DefaultItem to enable doubleclick
             notifyIcon.DoubleClick += IconDoubleClick;
-            notifyIcon.Icon = notifyIcon.Icon = Properties.Resources.trayicon;
+            notifyIcon.Icon = Properties.Resources.trayicon;
             notifyIcon.ContextMenu = notificationMenu;
             notifyIcon.Text = "Instant Elevator Music";
 
@@ -259,16 +259,16 @@ namespace InstantElevatorMusic
 
             if (cmd.Equals("-play", StringComparison.CurrentCultureIgnoreCase) && args.Length >= 2)
             {
-                string delayArg = args[1];
-                // The delay argument is forwarded as typed, without parsing.
-                IEMPipe.SendCommand(String.Format("play {0}", delayArg));
+                string appName = args[1];
+                // The name is forwarded as typed, without parsing.
+                IEMPipe.SendCommand(String.Format("play {0}", appName));
                 return false;
             }
 
             if (cmd.Equals("-stop", StringComparison.CurrentCultureIgnoreCase) && args.Length >= 2)
             {
-                string delayArg = args[1];
-                IEMPipe.SendCommand(String.Format("stop {0}", delayArg));
+                string appName = args[1];
+                IEMPipe.SendCommand(String.Format("stop {0}", appName));
                 return false;
             }
 

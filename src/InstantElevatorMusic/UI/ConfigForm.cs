@@ -326,14 +326,14 @@ namespace InstantElevatorMusic.UI
         }
 
         private void btnIgnoreAdd_Click(object sender, EventArgs e) {
-            SelectWindow f = new SelectWindow();
-            if (f.ShowDialog(this) == DialogResult.OK) {
+            SelectWindow selectWindow = new SelectWindow();
+            if (selectWindow.ShowDialog(this) == DialogResult.OK) {
                 string[] item = new string[] { 
-                    f.SelectedWindowProcess, f.SelectedWindowClass 
+                    selectWindow.SelectedWindowProcess, selectWindow.SelectedWindowClass 
                 };
                 lsvIgnoreList.Items.Add(new ListViewItem(item));
             }
-            f.Dispose();
+            selectWindow.Dispose();
         }
 
         /// <summary>

@@ -36,7 +36,7 @@ namespace InstantElevatorMusic.External.Pipe
 
         protected IEMPipe()
         {
-            // "^" only at start. only match whole command string
+            // Each pattern matches the whole command string.
             DIE_CMD = new Regex("^DIE!$");
             VERSION_CMD = new Regex("^version$", RegexOptions.IgnoreCase);
             PLAY_MUSIC_CMD = new Regex("^play (.*)$", RegexOptions.IgnoreCase);
@@ -73,7 +73,7 @@ namespace InstantElevatorMusic.External.Pipe
 
         public static void SendCommand(string cmd)
         {
-            SafeFileHandle hPipe = NamedPipes.CreateFile(IEMPipe.PIPE_NAME, 0xC0000000, (uint)0, IntPtr.Zero, NamedPipes.OPEN_EXISTING, NamedPipes.FILE_FLAG_OVERLAPPED, IntPtr.Zero);
+            SafeFileHandle hPipe = NamedPipes.CreateFile(IEMPipe.PIPE_NAME, 0xC0000000, 0, IntPtr.Zero, NamedPipes.OPEN_EXISTING, NamedPipes.FILE_FLAG_OVERLAPPED, IntPtr.Zero);
             // pipe does not exist
             if (hPipe.IsInvalid)
             {
