@@ -704,8 +704,8 @@ namespace InstantElevatorMusic
                         Native.IsWindowVisible(Native.GetParent(hWnd)))
                     {
                         // CheckBoundaries is a bit mask: CheckMin rejects a bar at exactly 0,
-                        // CheckMax rejects a bar at exactly 1. With 0 no value check is made and any
-                        // visible bar counts.
+                        // CheckMax rejects a bar at exactly 1. With 0 no value check is made and
+                        // any visible bar counts.
                         if (Settings.Default.CheckBoundaries > 0)
                         {
                             float val = Native.GetProgressBarProgress(hWnd);
